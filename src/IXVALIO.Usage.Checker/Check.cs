@@ -331,6 +331,17 @@ namespace IXVALIO.Usage.Checker
 			s = str;
 		}
 
+		// Scramble the trial record in place; wrap == false undoes it
+		private void Wrap(byte[] data, bool wrap)
+		{
+			byte[] shifts = new byte[] { 11, 2, 9, 4, 7, 6, 5, 8, 3, 10 };
+			for (int j = 0; j < data.Length; j++)
+			{
+				int shift = shifts[j % shifts.Length];
+				data[j] = (byte)(wrap ? data[j] + shift : data[j] - shift);
+			}
+		}
+
 		private string GetRegistrationID()
 		{
 			string serialNumber = "";
