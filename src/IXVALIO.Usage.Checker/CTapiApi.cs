@@ -48,7 +48,7 @@ namespace IXVALIO.Usage.Checker
 		public IntPtr OpenLine(uint dwLineId, int dwPrivileges, int dwMediaModes)
 		{
 			IntPtr hLine;
-			if (dwLineId >= numDevs || lineOpen(hLineApp, (int)dwLineId, out hLine, TAPI_API_VERSION, 0,
+			if (lineOpen(hLineApp, (int)dwLineId, out hLine, TAPI_API_VERSION, 0,
 				IntPtr.Zero, dwPrivileges, dwMediaModes, IntPtr.Zero) != 0)
 			{
 				return IntPtr.Zero;
