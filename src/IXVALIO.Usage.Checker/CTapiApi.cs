@@ -13,7 +13,6 @@ namespace IXVALIO.Usage.Checker
 
 		private IntPtr hInstance = IntPtr.Zero;
 		private IntPtr hLineApp = IntPtr.Zero;
-		private int numDevs = 0;
 
 		[DllImport("coredll.dll", CharSet = CharSet.Unicode)]
 		private static extern Int32 lineInitializeEx(out IntPtr lphLineApp, IntPtr hInstance, IntPtr lpfnCallback,
@@ -41,6 +40,7 @@ namespace IXVALIO.Usage.Checker
 			// LINEINITIALIZEEXPARAMS: dwTotalSize, dwNeededSize, dwUsedSize, hEvent, Handles, dwOptions
 			int[] initParams = new int[] { 24, 0, 0, 0, 0, LINEINITIALIZEEXOPTION_USEEVENT };
 			int apiVersion = TAPI_API_VERSION;
+			int numDevs;
 			return lineInitializeEx(out hLineApp, hInstance, IntPtr.Zero, "", out numDevs, ref apiVersion, initParams);
 		}
 
